@@ -93,6 +93,8 @@ namespace ISCodeGen
             this.testPackage = test;
 
             source.Append("\t\tpublic static Package CreatePackage()\r\n\t\t{\r\n");
+            // The map is static, so a second call must not find the first call's IDs in it.
+            source.Append("\t\t\tguidTranslations.Clear();\r\n");
             source.Append("\t\t\tPackage package = new Package();\r\n\r\n");
             WriteSourceForType(package, "package");
             source.Append("\r\n\t\t\treturn package;\r\n\t\t}\r\n");
@@ -137,6 +139,7 @@ namespace ISCodeGen
             // makes the stream null and the reader constructor throw.
             System.IO.StreamReader sr = new System.IO.StreamReader(this.GetType().Assembly.GetManifestResourceStream("ISCodeGen.Program.txt"));
             string module = sr.ReadToEnd();
+            sr.Close();
             // Every "####" in the template is replaced, so the template should hold that marker
             // exactly once.
             return module.Replace("####", source);
@@ -520,8 +523,8 @@ namespace ISCodeGen
                 return GetEnumValue(value);
             }
             // Other values fall back to ToString, which gives valid source only for types such as
-            // numbers and also depends on the current culture.
-            return value.ToString();
+            // numbers; the invariant culture keeps a decimal point whatever the machine's culture.
+            return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
