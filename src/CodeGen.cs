@@ -577,14 +577,14 @@ namespace ISCodeGen
             // Counts the parent's non-System variables, which appear again in the child's
             // collection; subtracting them leaves only the entries defined on the container
             // itself.
-            int parentSystemDinks = 0;
+            int inheritedCount = 0;
             if (parent != null)
             {
                 foreach (Variable parentVariable in parent.Variables)
                 {
                     if (string.Compare(parentVariable.Namespace, "System", true) != 0)
                     {
-                        parentSystemDinks++;
+                        inheritedCount++;
                     }
                 }
             }
@@ -595,7 +595,7 @@ namespace ISCodeGen
                     total++;
                 }
             }
-            return total - parentSystemDinks;
+            return total - inheritedCount;
         }
 
         private object CreateObjectClone(object subject)
