@@ -618,10 +618,9 @@ namespace ISCodeGen
             }
             else if (subject is Variable)
             {
-                Guid g = Guid.NewGuid();
                 // A random name avoids clashes with earlier reference variables in the same test
                 // package.
-                result = ((DtsContainer)this.testPackage).Variables.Add("V" + g.ToString("N"), false, "User", 0);
+                result = this.testPackage.Variables.Add("V" + Guid.NewGuid().ToString("N"), false, "User", 0);
             }
             else if (subject is PrecedenceConstraint)
             {
